@@ -1,0 +1,12 @@
+namespace MasterDrummer
+{
+	public enum InstrumentType
+	{
+		BassDrum,
+		LowFloorTom,
+		HighFloorTom,
+		Snare,
+		ClosedHiHat,
+		CrashCymbal,
+	}
+}
