@@ -2,9 +2,8 @@ using MasterDrummer;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using System.Windows.Shapes;
+using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Coding4Fun.Phone.Controls;
 
@@ -17,6 +16,12 @@ namespace MasterDrummer
         public Parameters()
         {
             InitializeComponent();            
+        }
+
+        // Code à exécuter lors de l'accès à cette page
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            ViewModel = (ParametersViewModel)Resources["ViewModel"];
         }
 
         private void ResetSamples_Click(object sender, RoutedEventArgs e)

@@ -7,7 +7,6 @@ using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Tasks;
 using Coding4Fun.Phone.Controls;
-using Coding4Fun.Phone.Controls.Primitives;
 using System.Windows.Media.Imaging;
 using System.Windows.Input;
 using System.Text.RegularExpressions;
