@@ -392,7 +392,7 @@ namespace MasterDrummer
 
             for (int row = 0; row < Rows; row++)
             {
-                Unmute(row);
+                Unmute(row, false);
                 muteButtons[row].IsChecked = false;
                 instrumentButtons[row].IsEnabled = true;
             }

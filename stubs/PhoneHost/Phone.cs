@@ -110,6 +110,9 @@ namespace PhoneHost
                 lines.Add("== popup ==");
                 Walk(popup.Child, "  ", lines, elements);
             }
+            // An open popup takes the taps: the page shows under it without numbers.
+            if (Popup.Open.Count > 0)
+                elements = null;
             lines.Add("== " + Page.GetType().Name + " ==");
             Walk(Page.Content, "  ", lines, elements);
             if (Page.ApplicationBar != null && Page.ApplicationBar.IsVisible)
@@ -170,6 +173,8 @@ namespace PhoneHost
 
         static string Number(object element, string text, List<object> elements)
         {
+            if (elements == null)
+                return text;
             elements.Add(element);
             return elements.Count + ":" + text;
         }

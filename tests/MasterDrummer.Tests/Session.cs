@@ -14,6 +14,12 @@ namespace MasterDrummer.Tests
     // Starts the app as PhoneHost does and acts on its screen as a user would.
     static class Session
     {
+        // The app's taps hand their sound work to BackgroundWorkers: keep pool threads ready for them.
+        static Session()
+        {
+            ThreadPool.SetMinThreads(8, 8);
+        }
+
         public static void EmptyStore()
         {
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
