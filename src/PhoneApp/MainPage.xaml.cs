@@ -76,7 +76,7 @@ namespace MasterDrummer
             string filePatternRegex = "sample([0-9]+).drum";
 
             var files = FileTools.ListFiles(s => Regex.Match(s, filePatternRegex).Success).ToList();
-            files.Sort();
+            files = files.OrderBy(s => int.Parse(Regex.Match(s, filePatternRegex).Groups[1].Value)).ToList();
 
             string last = files.LastOrDefault();
 

@@ -57,6 +57,14 @@ namespace MasterDrummer.Tests
             Assert.Equal("........", Session.Row("Snare"));
             Phone.Back();
             Assert.Contains(":sample 5", Phone.Show());
+
+            DrumObject.CreateNewObject("sample 9").ToFile();
+            DrumObject tenth = DrumObject.CreateNewObject("sample 10");
+            tenth.Patterns[0] = "10000000";
+            tenth.ToFile();
+            Session.Tap("app bar", "{new}");
+            Assert.Equal("sample 11", DrumImport.ImportFile("sample11").Name);
+            Assert.Equal("10000000", DrumImport.ImportFile("sample10").Patterns[0]);
         }
 
         [Fact]
