@@ -130,6 +130,7 @@ namespace MasterDrummer
         {
             Stop();
             DrumExport.Delete(obj);
+            FileTools.EraseFiles(s => s == obj.WaveFilename);
             ViewModel.UpdateSamplesList();
         }
 

@@ -76,7 +76,6 @@ namespace System.Windows
         }
 
         public Exception ExceptionObject { get; private set; }
-        public bool Handled { get; set; }
     }
 
     public static class MessageBox

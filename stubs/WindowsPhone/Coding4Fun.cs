@@ -19,7 +19,7 @@ namespace Coding4Fun.Phone.Controls
         public ImageSource ImageSource { get; set; }
     }
 
-    public enum PopUpResult { Cancelled, NoResponse, UserDismissed, Ok }
+    public enum PopUpResult { Cancelled, Ok }
 
     public class PopUpEventArgs<T, TPopUpResult> : EventArgs
     {

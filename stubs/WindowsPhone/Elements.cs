@@ -110,9 +110,9 @@ namespace System.Windows
         public GridUnitType GridUnitType { get; private set; }
     }
 
-    public enum HorizontalAlignment { Left, Center, Right, Stretch }
+    public enum HorizontalAlignment { Left, Right }
 
-    public enum VerticalAlignment { Top, Center, Bottom, Stretch }
+    public enum VerticalAlignment { Top, Center }
 
     public class Style
     {
@@ -290,7 +290,6 @@ namespace System.Windows.Controls
     public class Control : FrameworkElement
     {
         public bool IsEnabled { get; set; } = true;
-        public Brush Background { get; set; }
         public Brush Foreground { get; set; }
         public FontFamily FontFamily { get; set; }
         public double FontSize { get; set; }

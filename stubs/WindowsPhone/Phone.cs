@@ -18,9 +18,9 @@ using Microsoft.Phone.Shell;
 
 namespace Microsoft.Phone.Controls
 {
-    public enum SupportedPageOrientation { Portrait, Landscape, PortraitOrLandscape }
+    public enum SupportedPageOrientation { Portrait }
 
-    public enum PageOrientation { Portrait, Landscape }
+    public enum PageOrientation { Portrait }
 
     public class PhoneApplicationPage : ContentControl
     {
@@ -235,8 +235,6 @@ namespace System.Windows.Threading
                 due = Clock.Elapsed + (value > TimeSpan.Zero ? value : TimeSpan.Zero);
             }
         }
-
-        public bool IsEnabled { get { return Running.Contains(this); } }
 
         public void Start()
         {

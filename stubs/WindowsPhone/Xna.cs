@@ -32,9 +32,9 @@ namespace Microsoft.Xna.Framework
 
 namespace Microsoft.Xna.Framework.Audio
 {
-    public enum AudioChannels { Mono = 1, Stereo = 2 }
+    public enum AudioChannels { Stereo = 2 }
 
-    public enum SoundState { Playing, Paused, Stopped }
+    public enum SoundState { Playing, Stopped }
 
     // The stand-in device: 16-bit samples sent to it are counted, and the loudest is kept.
     internal static class Speaker

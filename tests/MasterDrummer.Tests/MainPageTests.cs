@@ -102,6 +102,7 @@ namespace MasterDrummer.Tests
             Session.Tap(":sample 3", "[delete]");
             string screen = Session.Tap("[ok]", "[ok]");
             Assert.False(FileTools.FileExists("sample3.drum"));
+            Assert.False(FileTools.FileExists("sample3.wav"));
             Assert.DoesNotContain(":sample 3", screen);
             Assert.Contains(":sample 4", screen);
         }
