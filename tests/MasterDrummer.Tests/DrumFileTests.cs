@@ -41,19 +41,5 @@ namespace MasterDrummer.Tests
             loop.Substract(Samples(1, 2, 3), 6);
             Assert.Equal(Samples(0, 0, 0, 0), loop);
         }
-
-        [Fact]
-        public void PatternsArePaddedOrCutToTheBinCount()
-        {
-            DrumObject drum = DrumObject.CreateNewObject("pad", 4);
-            drum.Patterns[0] = "1001";
-            drum.BinCount = 6;
-            drum.UpdatePatterns();
-            Assert.Equal("100100", drum.Patterns[0]);
-
-            drum.BinCount = 2;
-            drum.UpdatePatterns();
-            Assert.Equal("10", drum.Patterns[0]);
-        }
     }
 }

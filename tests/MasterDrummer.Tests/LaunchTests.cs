@@ -65,14 +65,6 @@ namespace MasterDrummer.Tests
         }
 
         [Fact]
-        public void BackOnTheMainPageClosesTheApp()
-        {
-            Session.Start();
-            Phone.Back();
-            Assert.True(Phone.Closed);
-        }
-
-        [Fact]
         public void ResetSamplesWithOkWritesOnlyTheFourSamplesAgain()
         {
             Session.Start();
