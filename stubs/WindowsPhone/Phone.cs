@@ -64,7 +64,7 @@ namespace Microsoft.Phone.Controls
             page.NavigationContext = new NavigationContext(query);
             page.NavigationService = new NavigationService(this);
 
-            var e = new NavigationEventArgs(page, source);
+            var e = new NavigationEventArgs();
             if (Pages.Count > 0)
                 Pages.Last().NavigatedFrom(e);
             Pages.Add(page);
@@ -80,7 +80,7 @@ namespace Microsoft.Phone.Controls
         {
             PhoneApplicationPage top = Pages.Last();
             Pages.Remove(top);
-            var e = new NavigationEventArgs(Pages.LastOrDefault(), null);
+            var e = new NavigationEventArgs();
             top.NavigatedFrom(e);
             if (Pages.Count == 0)
             {
@@ -154,7 +154,6 @@ namespace Microsoft.Phone.Shell
 
     public static class SystemTray
     {
-        public static bool GetIsVisible(DependencyObject element) { return element.GetAttached<bool>("SystemTray.IsVisible"); }
         public static void SetIsVisible(DependencyObject element, bool isVisible) { element.Attached["SystemTray.IsVisible"] = isVisible; }
     }
 }
@@ -200,14 +199,6 @@ namespace System.Windows.Navigation
 
     public class NavigationEventArgs : EventArgs
     {
-        internal NavigationEventArgs(object content, Uri uri)
-        {
-            Content = content;
-            Uri = uri;
-        }
-
-        public object Content { get; private set; }
-        public Uri Uri { get; private set; }
     }
 
     public class NavigationFailedEventArgs : EventArgs
