@@ -26,7 +26,7 @@ namespace MasterDrummer
         {
             var fs = myStore.OpenFile(file, FileMode.Open);
             byte[] contents = new byte[fs.Length];
-            fs.Read(contents, 0, (int)fs.Length);
+            fs.ReadExactly(contents, 0, contents.Length);
             fs.Close();
             return contents;
         }
@@ -49,10 +49,11 @@ namespace MasterDrummer
             {
                 long len = fs.Length;
                 contents = new byte[len];
-                int readlen;
+                int readlen, offset = 0;
                 do
                 {
-                    readlen = fs.Read(contents, 0, contents.Length);
+                    readlen = fs.Read(contents, offset, contents.Length - offset);
+                    offset += readlen;
                 }
                 while (readlen != 0);
             }
@@ -93,7 +94,7 @@ namespace MasterDrummer
 
         public static string MakeValidFileName(string name)
         {
-            string invalidChars = Regex.Escape(new string(Path.GetInvalidPathChars())) + " ";
+            string invalidChars = Regex.Escape(new string(Path.GetInvalidFileNameChars())) + " ";
             string invalidReStr = string.Format(@"[{0}]+", invalidChars);
             return Regex.Replace(name, invalidReStr, "").ToLower();
         }

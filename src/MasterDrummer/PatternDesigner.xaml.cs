@@ -80,7 +80,7 @@ namespace MasterDrummer
             timer.Tick += (o, ee) =>
             {
                 long wait = (bin + 1) * step - t;
-                timer.Interval = TimeSpan.FromMilliseconds(wait);
+                timer.Interval = TimeSpan.FromMilliseconds(Math.Max(wait, 0));
 
                 {
                     int prev = curBin == 0 ? Cols - 1 : curBin - 1;
@@ -403,7 +403,7 @@ namespace MasterDrummer
             if (DrumSound.IsPlaying)
                 Stop();
 
-            NavigationService.Navigate(new Uri(String.Format("/PatternParameters.xaml?filename={0}", filename), UriKind.Relative));
+            NavigationService.Navigate(new Uri(String.Format("/PatternParameters.xaml?filename={0}", Uri.EscapeDataString(filename)), UriKind.Relative));
         }
 
         void PlayButton_Click(object sender, EventArgs e)

@@ -81,6 +81,7 @@ namespace MasterDrummer
         {
             BeatsPerMinute = block.BeatsPerMinute;
             BinCount = block.BinCount;
+            bytesPerBin = 0;
 
             if (array == null)
             {
@@ -112,7 +113,7 @@ namespace MasterDrummer
         void InitializeDynamicSound()
         {
             dynamicSound = new DynamicSoundEffectInstance(44100, AudioChannels.Stereo);
-            count = dynamicSound.GetSampleSizeInBytes(TimeSpan.FromMilliseconds(100));
+            count = Math.Min(dynamicSound.GetSampleSizeInBytes(TimeSpan.FromMilliseconds(100)), byteArray.Length);
             dynamicSound.BufferNeeded += new EventHandler<EventArgs>(DynamicSound_BufferNeeded);
         }
 

@@ -56,7 +56,7 @@ namespace MasterDrummer
 
             Global.CurrentFilename = filename;
             NavigationService.Navigate(new Uri(
-                String.Format("/PatternDesigner.xaml?filename={0}", filename), UriKind.Relative
+                String.Format("/PatternDesigner.xaml?filename={0}", Uri.EscapeDataString(filename)), UriKind.Relative
             ));
         }
 

@@ -222,8 +222,10 @@ namespace System.Windows.Threading
             get { return interval; }
             set
             {
+                if (value < TimeSpan.Zero)
+                    throw new ArgumentOutOfRangeException("value");
                 interval = value;
-                due = Clock.Elapsed + (value > TimeSpan.Zero ? value : TimeSpan.Zero);
+                due = Clock.Elapsed + value;
             }
         }
 

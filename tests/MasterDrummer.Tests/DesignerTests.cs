@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using PhoneHost;
 using Xunit;
 
@@ -47,6 +48,7 @@ namespace MasterDrummer.Tests
             OpenSample1();
 
             Session.Tap("app bar", "{play}");
+            Thread.Sleep(500);
             Phone.Wait(1000);
             Assert.True(Phone.SpeakerBytes > 0);
             Assert.Contains("{stop}", Phone.Show());
@@ -135,31 +137,39 @@ namespace MasterDrummer.Tests
             Assert.Contains(StringTools.Load("PatternParametersColumnsHeader") + " : 8", screen);
             Assert.Contains(StringTools.Load("PatternParametersBpmHeader") + " : 90", screen);
 
-            Phone.Set(Session.Number("[text:", "[text:"), "fast one");
+            Phone.Set(Session.Number("[text:", "[text:"), "fast & one");
             Phone.Set(Session.Number("1..32", "<"), "12");
             Phone.Set(Session.Number("30..240", "<"), "120");
             Phone.Back();
 
             Assert.Equal("#.#.#.#.....", Session.Row("ClosedHiHat"));
             Assert.False(FileTools.FileExists("sample1.drum"));
-            Assert.False(FileTools.FileExists("fastone.wav"));
-            DrumObject drum = DrumImport.ImportFile("fastone");
-            Assert.Equal("fast one", drum.Name);
+            Assert.False(FileTools.FileExists("fast&one.wav"));
+            DrumObject drum = DrumImport.ImportFile("fast&one");
+            Assert.Equal("fast & one", drum.Name);
             Assert.Equal(12, drum.BinCount);
             Assert.Equal(120, drum.BeatsPerMinute);
             Assert.Equal("101010100000", drum.Patterns[0]);
 
             Phone.Back();
-            Assert.Contains(":fast one", Phone.Show());
-            Assert.Equal(12 * 44100 * 60 / 120, FileTools.Load("fastone.wav").Length);
-            Assert.Equal(Session.Mix(drum), FileTools.Load("fastone.wav"));
+            Assert.Contains(":fast & one", Phone.Show());
+            Assert.Equal(12 * 44100 * 60 / 120, FileTools.Load("fast&one.wav").Length);
+            Assert.Equal(Session.Mix(drum), FileTools.Load("fast&one.wav"));
 
-            Session.Open("fast one");
+            Session.Open("fast & one");
             Session.Tap("app bar", "{parameters}");
             Phone.Set(Session.Number("1..32", "<"), "4");
             Phone.Back();
             Assert.Equal("#.#.", Session.Row("ClosedHiHat"));
-            Assert.Equal("1010", DrumImport.ImportFile("fastone").Patterns[0]);
+            Assert.Equal("1010", DrumImport.ImportFile("fast&one").Patterns[0]);
+
+            Session.Tap("app bar", "{parameters}");
+            Phone.Set(Session.Number("1..32", "<"), "1");
+            Phone.Set(Session.Number("30..240", "<"), "240");
+            Phone.Back();
+            Session.Tap("app bar", "{play}");
+            Phone.Wait(300);
+            Assert.True(Phone.SpeakerBytes > 0);
         }
     }
 }

@@ -25,6 +25,16 @@ namespace MasterDrummer.Tests
             Assert.Equal(drum.Patterns, read.Patterns);
         }
 
+        [Fact]
+        public void LoadBlockAgainTakesTheNewTempo()
+        {
+            var sound = new DrumSound();
+            sound.LoadBlock(DrumObject.CreateNewObject("slow", 8, 60).GetDrumBlock());
+            sound.LoadBlock(DrumObject.CreateNewObject("fast", 8, 120).GetDrumBlock());
+
+            Assert.Equal(8 * 44100 * 60 / 120, sound.ByteArray.Length);
+        }
+
         static byte[] Samples(params short[] samples)
         {
             return samples.SelectMany(BitConverter.GetBytes).ToArray();

@@ -79,14 +79,14 @@ namespace MasterDrummer.Tests
             Assert.False(FileTools.FileExists("other.drum"));
 
             Session.Tap(":sample 1", "[rename]");
-            Phone.Set(Session.Number("[text:", "[text:"), "my beat");
+            Phone.Set(Session.Number("[text:", "[text:"), "my/beat");
             string screen = Session.Tap("[ok]", "[ok]");
 
-            Assert.Contains(":my beat", screen);
+            Assert.Contains(":my/beat", screen);
             Assert.DoesNotContain(":sample 1", screen);
             Assert.False(FileTools.FileExists("sample1.drum"));
             Assert.False(FileTools.FileExists("sample1.wav"));
-            Assert.Equal("my beat", DrumImport.ImportFile("mybeat").Name);
+            Assert.Equal("my/beat", DrumImport.ImportFile("mybeat").Name);
             Assert.Equal(Session.Mix(DrumImport.ImportFile("mybeat")), FileTools.Load("mybeat.wav"));
         }
 
