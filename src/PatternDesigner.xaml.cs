@@ -39,7 +39,7 @@ namespace MasterDrummer
         
         public int Rows { get { return DrumObject.TrackCount; } }
         public int Cols { get { return DrumObject.BinCount; } }
-        public double BitsPerMinute { get { return DrumObject.BeatsPerMinute; } }
+        public double BeatsPerMinute { get { return DrumObject.BeatsPerMinute; } }
 
         public InstrumentType[] Instruments;
         public ApplicationBarIconButton playButton;
@@ -177,8 +177,7 @@ namespace MasterDrummer
                 {
                     muteLock = true;
 
-                    var muteButton2 = (RoundToggleButton)o;
-                    ToggleMute((int)muteButton2.DataContext);
+                    ToggleMute((int)((RoundToggleButton)o).DataContext);
                 }
             };
 
@@ -317,9 +316,9 @@ namespace MasterDrummer
 
         bool ClickSquare(int row, int col)
         {
-            bool inactive = GetMute(row) == false;
+            bool unmuted = GetMute(row) == false;
 
-            if (inactive)
+            if (unmuted)
             {
                 bool val = this.DrumArray.GetValue(row, col);
                 var bw = new BackgroundWorker();
@@ -340,7 +339,7 @@ namespace MasterDrummer
                 DrumBlock.SetBit(Instruments[row], col, !val);
             }
 
-            return inactive;
+            return unmuted;
         }
 
         void Update()

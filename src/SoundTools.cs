@@ -15,21 +15,21 @@ namespace MasterDrummer
             reader.ReadInt32();
             reader.ReadInt32();
             reader.ReadInt32();
-            int dataStart = reader.ReadInt32();
+            int formatSize = reader.ReadInt32();
             reader.ReadInt16();
             reader.ReadInt16();
             reader.ReadInt32();
             reader.ReadInt32();
             reader.ReadInt16();
             reader.ReadInt16();
-            if (dataStart == 18)
+            if (formatSize == 18)
             {
-                int dataSize = reader.ReadInt16();
-                reader.ReadBytes(dataSize);
+                int extraSize = reader.ReadInt16();
+                reader.ReadBytes(extraSize);
             }
             reader.ReadInt32();
-            int num2 = reader.ReadInt32();
-            return reader.ReadBytes(num2);
+            int dataSize = reader.ReadInt32();
+            return reader.ReadBytes(dataSize);
         }
 
         static Byte[] AddBytes(Byte[] arr1, Byte[] arr2, int index1, int index2)
