@@ -24,8 +24,7 @@ namespace MasterDrummer
             if (filename == null)
                 filename = drum.Filename;
 
-            string dr = drum.ToText();
-            FileTools.SaveText(filename + ".drum", dr);
+            FileTools.SaveText(filename + ".drum", drum.ToText());
         }
 
         public static void Delete(this DrumObject drum)

@@ -15,17 +15,17 @@ namespace MasterDrummer
 
     public class DrumGrid
     {
-        public static System.Windows.Media.Brush SquareStaticBrush = (System.Windows.Media.Brush)Application.Current.Resources["PhoneAccentBrush"];
+        public static Brush SquareStaticBrush = (Brush)Application.Current.Resources["PhoneAccentBrush"];
 
-        public static System.Windows.Media.Brush SquareDynamicBrush1 = (System.Windows.Media.Brush)Application.Current.Resources["SquareBrush1"];
-        public static System.Windows.Media.Brush SquareDynamicBrush2 = (System.Windows.Media.Brush)Application.Current.Resources["SquareBrush2"];
-        public static System.Windows.Media.Brush SquareDynamicBrush3 = (System.Windows.Media.Brush)Application.Current.Resources["SquareBrush3"];
-        public static System.Windows.Media.Brush[] SquareDynamicBrush = new Brush[3] { SquareDynamicBrush1, SquareDynamicBrush2, SquareDynamicBrush3 };
+        public static Brush SquareDynamicBrush1 = (Brush)Application.Current.Resources["SquareBrush1"];
+        public static Brush SquareDynamicBrush2 = (Brush)Application.Current.Resources["SquareBrush2"];
+        public static Brush SquareDynamicBrush3 = (Brush)Application.Current.Resources["SquareBrush3"];
+        public static Brush[] SquareDynamicBrush = new Brush[3] { SquareDynamicBrush1, SquareDynamicBrush2, SquareDynamicBrush3 };
 
-        public static System.Windows.Media.Animation.Storyboard HighlightStoryboard1 = (Storyboard)Application.Current.Resources["HighlightStoryboard1"];
-        public static System.Windows.Media.Animation.Storyboard HighlightStoryboard2 = (Storyboard)Application.Current.Resources["HighlightStoryboard2"];
-        public static System.Windows.Media.Animation.Storyboard HighlightStoryboard3 = (Storyboard)Application.Current.Resources["HighlightStoryboard3"];
-        public static System.Windows.Media.Animation.Storyboard[] HighlightStoryboard = new Storyboard[] { HighlightStoryboard1, HighlightStoryboard2, HighlightStoryboard3 };
+        public static Storyboard HighlightStoryboard1 = (Storyboard)Application.Current.Resources["HighlightStoryboard1"];
+        public static Storyboard HighlightStoryboard2 = (Storyboard)Application.Current.Resources["HighlightStoryboard2"];
+        public static Storyboard HighlightStoryboard3 = (Storyboard)Application.Current.Resources["HighlightStoryboard3"];
+        public static Storyboard[] HighlightStoryboard = new Storyboard[] { HighlightStoryboard1, HighlightStoryboard2, HighlightStoryboard3 };
 
         public static double GridSize = 64f;
         public static double SquareSize = 60f;
@@ -99,7 +99,7 @@ namespace MasterDrummer
                         Opacity = array[i, j].GetOpacity(),
                     };
 
-                    square.Tap += (o, e) => { ToggleSquare(Grid.GetRow(((Canvas)o)), Grid.GetColumn(((Canvas)o)) - 1); };
+                    square.Tap += (o, e) => { ToggleSquare(Grid.GetRow((Canvas)o), Grid.GetColumn((Canvas)o) - 1); };
 
                     Grid.SetColumn(square, j + 1);
                     Grid.SetRow(square, i);

@@ -114,7 +114,7 @@ namespace MasterDrummer
         {
             dynamicSound = new DynamicSoundEffectInstance(44100, AudioChannels.Stereo);
             count = Math.Min(dynamicSound.GetSampleSizeInBytes(TimeSpan.FromMilliseconds(100)), byteArray.Length);
-            dynamicSound.BufferNeeded += new EventHandler<EventArgs>(DynamicSound_BufferNeeded);
+            dynamicSound.BufferNeeded += DynamicSound_BufferNeeded;
         }
 
         void InitializeTimer()

@@ -43,7 +43,7 @@ namespace MasterDrummer
         private void File_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
             FrameworkElement fe = (FrameworkElement)sender;
-            DrumObject obj = (DrumObject)(fe.DataContext);
+            DrumObject obj = (DrumObject)fe.DataContext;
             Navigate(obj.Filename);
         }
 
@@ -169,7 +169,7 @@ namespace MasterDrummer
         private void Parameters_Click(object sender, EventArgs e)
         {
             Stop();
-            NavigationService.Navigate(new Uri(String.Format("/Parameters.xaml"), UriKind.Relative));
+            NavigationService.Navigate(new Uri("/Parameters.xaml", UriKind.Relative));
         }
 
         private void Rename_Click(object sender, RoutedEventArgs e)

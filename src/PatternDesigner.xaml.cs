@@ -73,7 +73,7 @@ namespace MasterDrummer
             InitializePattern();
             InitializeDrumGrid();
 
-            watch = new System.Diagnostics.Stopwatch();
+            watch = new Stopwatch();
             timer = new DispatcherTimer() { Interval = TimeSpan.FromSeconds(DrumBlock.BinDuration) };
             step = (long)(DrumBlock.BinDuration * 1000.0);
             
@@ -135,7 +135,7 @@ namespace MasterDrummer
         void InitializeDrumGrid()
         {
             this.DrumGrid = new DrumGrid(DrumArray);
-            this.DrumGrid.SquareTap += new DrumGrid.SquareTapHandler(ClickSquare);
+            this.DrumGrid.SquareTap += ClickSquare;
             this.ScrollViewer.Content = DrumGrid.Grid;
         }
 
@@ -145,7 +145,7 @@ namespace MasterDrummer
             {
                 Content = Instruments[row].ToString(),
                 Style = ButtonStyle,
-                HorizontalAlignment = System.Windows.HorizontalAlignment.Right,
+                HorizontalAlignment = HorizontalAlignment.Right,
                 DataContext = row
             };
 
@@ -167,7 +167,7 @@ namespace MasterDrummer
             {
                 ImageSource = new BitmapImage(new Uri("/Icons/mute.png", UriKind.Relative)),
                 DataContext = row,
-                VerticalAlignment = System.Windows.VerticalAlignment.Center,
+                VerticalAlignment = VerticalAlignment.Center,
                 Margin = new Thickness(0, 8, 0, 0),
             };
 
@@ -424,7 +424,7 @@ namespace MasterDrummer
             };
             msgPrompt.Completed += (o, ee) =>
                 {
-                    if (ee.PopUpResult == Coding4Fun.Phone.Controls.PopUpResult.Ok)
+                    if (ee.PopUpResult == PopUpResult.Ok)
                     {
                         Clear();
                     }
